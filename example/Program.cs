@@ -51,11 +51,11 @@ public static class Level {
 		cameraController.enabled = false;
 
 		Sprite("Bush", 3, -3, 1, true).AddComponent<Bush>();
-		AddEnemy("Enemy", 0, 2, 2, false);
+		AddEnemy("Enemy", 0, 2, 2);
 
 		Transform cages = Make("Cages").transform;
-		AddCage(cages, -4, 8, AddEnemy("Guard", -4, 10, 1, true));
-		AddCage(cages, 4, 14, AddEnemy("Watch", 4, 16, 0, false));
+		AddCage(cages, -4, 8, Set(AddEnemy("Guard", -4, 10, 1), "_randomStartPatrolPosition", true));
+		AddCage(cages, 4, 14, AddEnemy("Watch", 4, 16, 0));
 
 		Sprite("Goal", 0, 20, 1, true).AddComponent<Goal>();
 
@@ -70,10 +70,10 @@ public static class Level {
 			"_timeLabels", new[] { Make("Time").AddComponent<Text>() }, "_friendLabels", new[] { Make("Friends").AddComponent<Text>() });
 	}
 
-	private static Enemy AddEnemy (string name, float x, float y, float patrolWidth, bool randomStart) {
+	private static Enemy AddEnemy (string name, float x, float y, float patrolWidth) {
 		GameObject enemy = Sprite(name, x, y, 0.5f, false);
 		Box(enemy, 3, true);
-		return Set(enemy.AddComponent<Enemy>(), "_patrolWidth", patrolWidth, "_randomStartPatrolPosition", randomStart, "_chaseCurve", Curve(1, 2, 3));
+		return Set(enemy.AddComponent<Enemy>(), "_patrolWidth", patrolWidth, "_chaseCurve", Curve(1, 2, 3));
 	}
 
 	private static void AddCage (Transform parent, float x, float y, Enemy guard) {

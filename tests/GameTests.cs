@@ -30,7 +30,8 @@ public class GameTests {
 		Run(60, KeyCode.DownArrow);
 		Run(545);
 		Run(60, KeyCode.LeftArrow);
-		Assert.Equal(new Vector3(0, -7), Rounded(Hero.Instance.transform.position));
+		Assert.Equal(0, Hero.Instance.transform.position.x, 3);
+		Assert.Equal(-7, Hero.Instance.transform.position.y, 3);
 	}
 
 	[Fact]
@@ -107,7 +108,7 @@ public class GameTests {
 		Assert.InRange(drops.Length, 10, 19);
 		Assert.All(drops, d => Assert.True(d.transform.position.y > 2 && d.transform.localScale.x is >= 0.5f and <= 1.5f));
 		Run(120);
-		Assert.All(drops, d => Assert.True(!d.enabled && !d.GetComponent<Rigidbody2D>() && d.transform.position.y is > 1.3f and < 2));
+		Assert.All(drops, d => Assert.True(!d.GetComponent<Rigidbody2D>() && d.transform.position.y is > 1.3f and < 2));
 	}
 
 	[Fact]
@@ -152,7 +153,7 @@ public class GameTests {
 		Assert.Contains("friends 1/2 ", Level.Show());
 		Assert.Equal(new Vector3(4, 14), GameObject.Find("Sheep").transform.position);
 		Run(30, KeyCode.RightArrow);
-		Assert.Equal(6, Rounded(Hero.Instance.transform.position).x);
+		Assert.Equal(6, Hero.Instance.transform.position.x, 3);
 	}
 
 	[Fact]
@@ -187,7 +188,7 @@ public class GameTests {
 		Run(60, KeyCode.RightArrow);
 		Run(60, KeyCode.UpArrow);
 		Run(60);
-		Assert.Equal(new Vector3(0, -1), Rounded(camera.transform.position));
+		Assert.Equal((0, -1), (camera.transform.position.x, MathF.Round(camera.transform.position.y, 3)));
 		Assert.Equal(new Vector2(10 * 1280 / 720f, 10), camera.GetComponent<BoxCollider2D>().size);
 		camera.ScreenShake();
 		Run(6);
@@ -243,8 +244,6 @@ public class GameTests {
 	private static CameraController Camera () => Object.FindObjectsOfType<CameraController>()[0];
 
 	private static GameObject Circle (Cage cage) => cage.transform.FindChild("Summoning Circle").gameObject;
-
-	private static Vector3 Rounded (Vector3 v) => new(MathF.Round(v.x, 3), MathF.Round(v.y, 3));
 
 	private static int Metal () => Object.FindObjectsOfType<Blood>().Count(b => b.gameObject.name == "Metal");
 

@@ -4,20 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.UI {
-
-	public class Text : Behaviour {
-		public string text;
-	}
-
-	public class Image : Behaviour {
-		public float fillAmount = 1;
-	}
-
+	public class Text : Behaviour { public string text; }
+	public class Image : Behaviour { public float fillAmount = 1; }
 	public class AspectRatioFitter : Behaviour {}
 }
 
 namespace UnityEngine.SceneManagement {
-
 	public static class SceneManager {
 		public static Dictionary<int, Action> scenes = new();
 

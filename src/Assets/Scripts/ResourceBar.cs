@@ -6,6 +6,6 @@ public class ResourceBar : MonoBehaviour {
 	public void SetValue (float value) {
 		_image.fillAmount = value;
 	}
-	
+
 	[SerializeField]	private Image _image;
 }
