@@ -33,7 +33,10 @@ public class Object {
 				Destroy(child.gameObject);
 	}
 
-	public static T[] FindObjectsOfType<T> () => GameObject._all.SelectMany(g => g.GetComponents<T>()).ToArray();
+	public static T[] FindObjectsOfType<T> () where T : Component => Live<T>().ToArray();
+
+	internal static IEnumerable<T> Live<T> () where T : Component =>
+		GameObject._all.ToArray().SelectMany(g => g.GetComponents<T>()).Where(c => c.gameObject.activeInHierarchy && !c.Dead);
 }
 
 public class GameObject : Object {
@@ -150,9 +153,6 @@ public class BoxCollider2D : Collider2D {
 		foreach (MonoBehaviour script in Dead ? new MonoBehaviour[0] : GetComponents<MonoBehaviour>())
 			script.Send((trigger ? "OnTrigger" : "OnCollision") + message, trigger ? other : new Collision2D { gameObject = other.gameObject });
 	}
-
-	internal static IEnumerable<T> Live<T> () where T : Component =>
-		GameObject._all.ToArray().SelectMany(g => g.GetComponents<T>()).Where(c => c.gameObject.activeInHierarchy && !c.Dead);
 }
 
 public class SpriteRenderer : Component {
@@ -193,14 +193,14 @@ public static class Application {
 		foreach (string message in new[] { "Update", "LateUpdate" })
 			foreach (MonoBehaviour b in Scripts().Where(b => b._started))
 				b.Send(message);
-		foreach (Rigidbody2D body in BoxCollider2D.Live<Rigidbody2D>()) {
+		foreach (Rigidbody2D body in Object.Live<Rigidbody2D>()) {
 			body._velocity.y -= 9.81f * Time.deltaTime;
 			body.transform.position += body._velocity * Time.deltaTime;
 		}
 		BoxCollider2D.Step();
 	}
 
-	private static IEnumerable<MonoBehaviour> Scripts () => BoxCollider2D.Live<MonoBehaviour>().Where(b => b.enabled);
+	private static IEnumerable<MonoBehaviour> Scripts () => Object.Live<MonoBehaviour>().Where(b => b.enabled);
 }
 
 public static class Resources {
