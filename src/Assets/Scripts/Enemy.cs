@@ -34,7 +34,7 @@ public class Enemy : Attackable {
 					_state = STATE.PATROLLING;
 				break;
 			case STATE.PATROLLING: 
-				_patrolTimer += (Time.deltaTime / _patrolWidth) / _movementSpeed;
+				_patrolTimer += (Time.deltaTime / _patrolWidth) * _movementSpeed;
 				_patrolTimer -= (int) _patrolTimer;
 				
 				transform.position = GetTargetPatrolPosition();
