@@ -118,7 +118,7 @@ public static class Level {
 	private static AnimationCurve Curve (params float[] values) => new AnimationCurve(values.Select((v, i) => new Keyframe(i, v)).ToArray());
 
 	/* sets the serialized fields, as the scene's loader does */
-	private static T Set<T> (T target, params object[] fields) {
+	public static T Set<T> (T target, params object[] fields) {
 		for (int i = 0; i < fields.Length; i += 2)
 			target.GetType().GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, fields[i + 1]);
 		return target;

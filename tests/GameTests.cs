@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -55,7 +54,7 @@ public class GameTests {
 		Assert.Equal(-1, enemy.localScale.x);
 		Run(60);
 		Assert.Equal(1, enemy.localScale.x);
-		typeof(Enemy).GetField("_movementSpeed", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(enemy.GetComponent<Enemy>(), 2f);
+		Level.Set(enemy.GetComponent<Enemy>(), "_movementSpeed", 2f);
 		Run(15);
 		Assert.Equal(-2, enemy.position.x, 1);
 	}
