@@ -48,10 +48,10 @@ public class GameManager : MonoBehaviour {
 	private string GetPlayTimeFormatted (float totalTime) {
 		
 		int milliSeconds = (int)((totalTime - (int) totalTime) * 100);
-		int sec = (int) (totalTime / 60);
-		int min = (int) totalTime - sec * 60;
+		int min = (int) (totalTime / 60);
+		int sec = (int) totalTime - min * 60;
 		
-		return string.Format ("{0:00}:{1:00}:{2:00}", sec, min, milliSeconds);
+		return string.Format ("{0:00}:{1:00}:{2:00}", min, sec, milliSeconds);
 		
 	}
 	
