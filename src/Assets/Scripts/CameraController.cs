@@ -21,7 +21,7 @@ public class CameraController : MonoBehaviour {
 		
 		transform.position = Vector3.MoveTowards(transform.position, targetPosition, movement);
 		
-		float aspect = (float) Screen.width / (float) Screen.height;
+		float aspect = (float) Screen.width / Screen.height;
 
 		Camera.main.transform.localPosition = GetScreenShake();
 		
