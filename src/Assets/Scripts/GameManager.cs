@@ -131,7 +131,7 @@ public class GameManager : MonoBehaviour {
 	
 	private enum STATE {TITLE_SCREEN, PLAYING, GAME_OVER, VICTORY}
 	
-	private GameManager.STATE _state = GameManager.STATE.TITLE_SCREEN;
+	private STATE _state = STATE.TITLE_SCREEN;
 	
 	
 	//------------------
